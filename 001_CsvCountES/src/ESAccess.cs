@@ -84,7 +84,7 @@ namespace CsvCount_ES
                 var client = new ElasticClient(ESClientConfigureManager.ConnectSetting);
                 using (var ms = new MemoryStream())
                 {
-                    client.Serializer.Serialize(obj, ms, SerializationFormatting.Indented);
+                    client.RequestResponseSerializer.Serialize(obj, ms, SerializationFormatting.Indented);
                     byte[] result = ms.ToArray();
                     return Encoding.UTF8.GetString(result, 0, result.Length);
                 }
@@ -98,7 +98,7 @@ namespace CsvCount_ES
         public static T Deserialize<T>(string json) where T : class
         {
             var client = new ElasticClient(ESClientConfigureManager.ConnectSetting);
-            return client.Serializer.Deserialize<T>(new MemoryStream(Encoding.UTF8.GetBytes(json)));
+            return client.RequestResponseSerializer.Deserialize<T>(new MemoryStream(Encoding.UTF8.GetBytes(json)));
         }
     }
 }
