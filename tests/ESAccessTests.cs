@@ -45,7 +45,7 @@ namespace Tests
         public void MonitorReturnsResultAndReportsOnlySlowOperations()
         {
             var slow = CaptureErrors(() => Assert.Equal(1, PerformanceUtility.OperationTimedMonitor(
-                TimeSpan.FromMilliseconds(50), TimeSpan.FromSeconds(10), "slow query", () => { Thread.Sleep(500); return 1; })));
+                TimeSpan.FromMilliseconds(50), TimeSpan.FromSeconds(10), "slow query", () => { Thread.Sleep(1000); return 1; })));
             Assert.Contains("slow query", slow);
 
             var quick = CaptureErrors(() => Assert.Equal(2, PerformanceUtility.OperationTimedMonitor(

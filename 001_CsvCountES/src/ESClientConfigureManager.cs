@@ -88,6 +88,7 @@ namespace CsvCount_ES
             ConnectSetting = new ConnectionSettings(connectPool)
                 .BasicAuthentication("<username>", "<password>")
                 .DefaultIndex(defaultIndex)
+                .ThrowExceptions()
                 .DisableDirectStreaming(true)
                 .RequestTimeout(TimeSpan.FromMilliseconds(timeOut))
                 .ConnectionLimit(10000)
