@@ -35,8 +35,9 @@ namespace Example
                 Console.WriteLine("The search failed.");
             else if (items.Length == 0)
                 Console.WriteLine("No item found.");
-            foreach (var item in items ?? new Item[0])
-                Console.WriteLine("Item {0}, duplication ID {1}", item.ItemID, item.DuplicationID ?? "(none)");
+            else
+                foreach (var item in items)
+                    Console.WriteLine("Item {0}, duplication ID {1}", item.ItemID, item.DuplicationID ?? "(none)");
         }
     }
 }
