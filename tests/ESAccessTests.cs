@@ -5,7 +5,8 @@ using CsvCount_ES;
 using Nest;
 using Xunit;
 
-// Several tests swap Console.Error to read what LogService writes.
+// One test at a time: some swap Console.Error, the settings tests rewrite the config file and
+// SearchFailureTests needs the stand-in stopped.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
