@@ -49,18 +49,28 @@ namespace Tests
     }
 
     /// <summary>
-    /// Runs with nothing listening: the stand-in runs only for the tests of SearchTests.
+    /// Runs with nothing listening, until the test starts the stand-in itself.
     /// </summary>
     public class SearchFailureTests
     {
         [Fact]
-        public void SearchGivesNullAndLogsWhenTheServerCannotBeReached()
+        public void SearchGivesNullAndLogsWhenItFails()
         {
+            var searchQuery = new SearchDescriptor<Item>()
+                .Query(q => q.Bool(b => b.Must(m => m.QueryString(qs => qs.DefaultField(f => f.ItemID).Query("A1")))));
             Item[] result = new Item[0];
-            var errors = ESAccessTests.CaptureErrors(() => result = ESAccess.Search(new SearchDescriptor<Item>()
-                .Query(q => q.Bool(b => b.Must(m => m.QueryString(qs => qs.DefaultField(f => f.ItemID).Query("A1")))))));
+            var errors = ESAccessTests.CaptureErrors(() => result = ESAccess.Search(searchQuery));
             Assert.Null(result);
             Assert.Contains("ESAccess SearchDetail Fail", errors);
+
+            // The server answers a missing index with an error, not an exception.
+            using (new StandInFixture())
+            {
+                result = new Item[0];
+                errors = ESAccessTests.CaptureErrors(() => result = ESAccess.Search(searchQuery.Index("missing")));
+                Assert.Null(result);
+                Assert.Contains("index_not_found_exception", errors);
+            }
         }
     }
 }

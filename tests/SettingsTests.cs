@@ -26,6 +26,8 @@ namespace Tests
             Assert.Equal(new[] { new Uri("http://a:9"), new Uri("http://b:9") }, UrisFor("a|b", "9"));
             Assert.Equal(new[] { new Uri("http://a:1"), new Uri("http://a:2") }, UrisFor("a", "1|2"));
             Assert.Equal(new[] { new Uri("https://a:1") }, UrisFor("https://a", "1"));
+            // A connection string ending in ';'.
+            Assert.Equal(new[] { new Uri("http://a:1") }, UrisFor("a", "1;"));
             var error = Assert.Throws<TargetInvocationException>(() => UrisFor("a|b|c", "1|2"));
             Assert.Equal("The elasticsearch config pool setting is error.", error.InnerException.InnerException.Message);
         }

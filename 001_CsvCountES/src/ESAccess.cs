@@ -44,6 +44,12 @@ namespace CsvCount_ES
                 response = PerformanceUtility.OperationTimedMonitor(
                         PerformanceUtility.DefaultTriggerTimeSpan, PerformanceUtility.DefaultIntervalTimeSpan, Serialize(searchQuery),
                         () => client.Search<T>(searchQuery));
+                // A server-side error, such as a missing index, comes back without an exception.
+                if (!response.IsValid)
+                {
+                    LogService.WriteError("ESAccess SearchDetail Fail: " + response.DebugInformation);
+                    return null;
+                }
                 // Placeholder reversal runs only for Item results, so other types keep the raw
                 // stored value.
                 var isEnableReverseNullValue = typeof(T) == typeof(Item);

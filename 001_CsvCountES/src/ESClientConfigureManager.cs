@@ -28,9 +28,9 @@ namespace CsvCount_ES
         {
             //Setting ES
             var keyValue = ConfigurationManager.ConnectionStrings[ConnectionStringIndex].ConnectionString;
-            // Pairs are "name=value" split on ';'. A trailing ';' or a pair without '=' makes
-            // sp[1] throw, and a later duplicate name overwrites an earlier one.
-            var splitValue = keyValue.Split(';');
+            // Pairs are "name=value" split on ';', empty ones (as after a trailing ';') skipped. A
+            // pair without '=' makes sp[1] throw, and a later duplicate name overwrites an earlier one.
+            var splitValue = keyValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             var nvPair = new Dictionary<string, string>();
             foreach (var kv in splitValue)
             {

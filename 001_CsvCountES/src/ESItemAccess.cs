@@ -16,10 +16,9 @@ namespace CsvCount_ES
 
         public static Item SearchByItemID(string id)
         {
-            // The id is passed as query-string syntax, so spaces or query operators in it change
-            // what is matched; only the first hit is kept.
+            // The id is quoted as a phrase, as in SearchByItemIDs; only the first hit is kept.
             var searchQuery = new SearchDescriptor<Item>().Size(1)
-                .Query(q => q.Bool(b => b.Must(m => m.QueryString(qs => qs.DefaultField(f => f.ItemID).Query(id)))));
+                .Query(q => q.Bool(b => b.Must(m => m.QueryString(qs => qs.DefaultField(f => f.ItemID).Query("\"" + id + "\"")))));
             Item item;
             try
             {
