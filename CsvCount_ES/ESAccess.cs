@@ -1,6 +1,5 @@
 using Nest;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -18,10 +17,7 @@ namespace CsvCount_ES
             if (response == null)
                 return null;
             else if (response.Documents == null)
-            {
-                var collection = new List<T>();
-                return collection.ToArray();
-            }
+                return new T[0];
             else
                 return response.Documents.ToArray();
         }
@@ -57,8 +53,7 @@ namespace CsvCount_ES
                 {
                     foreach (var doc in response.Documents)
                     {
-                        var item = doc as Item;
-                        ReverseNullValueForQuery(item);
+                        ReverseNullValueForQuery(doc as Item);
                     }
                 }
             }
@@ -91,8 +86,7 @@ namespace CsvCount_ES
                 using (var ms = new MemoryStream())
                 {
                     client.RequestResponseSerializer.Serialize(obj, ms, SerializationFormatting.Indented);
-                    byte[] result = ms.ToArray();
-                    return Encoding.UTF8.GetString(result, 0, result.Length);
+                    return Encoding.UTF8.GetString(ms.ToArray());
                 }
             }
             catch

@@ -1,4 +1,3 @@
-using CsvCount_ES;
 using Nest;
 using System;
 using System.Collections.Generic;
@@ -34,7 +33,7 @@ namespace CsvCount_ES
 
         public static Item[] SearchByItemIDs(List<string> itemIds)
         {
-            Item[] item;
+            Item[] items;
             try
             {
                 // Each ID is quoted as a phrase and joined by spaces, e.g. ["a","b"] gives "\"a\"
@@ -44,15 +43,15 @@ namespace CsvCount_ES
                         b.Must(m =>
                             m.QueryString(qs => qs.DefaultField(f => f.ItemID).Query("\"" + string.Join("\" \"", itemIds) + "\"")))));
 
-                item = Search<Item>(searchQuery);
+                items = Search<Item>(searchQuery);
             }
             catch (Exception ex)
             {
                 // Returns null on failure, as opposed to an empty array when nothing matches.
                 LogService.WriteError(string.Format("ES SearchByItemIDs Fail:{0}", ex.ToString() + string.Join("\" \"", itemIds)));
-                item = null;
+                items = null;
             }
-            return item;
+            return items;
         }
     }
 }
